@@ -28,7 +28,7 @@ namespace DrateRia
                 }
                 catch (Exception)
                 {
-                    MessageBoxMetro.MessageBoxDispatcher.Instance.Show("There was a problem opening your web browser. Please open this url manually: " + url, "Connection help", MessageBoxMetro.MessageBoxType.OK, null);
+                    MetroMessageBoxDispatcher.Instance.Show("There was a problem opening your web browser. Please open this url manually: " + url, "Connection help", MessageBoxMetro.MessageBoxType.OK, null);
                 }
                 
             }

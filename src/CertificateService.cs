@@ -25,7 +25,7 @@ namespace DrateRia
             var startInfo =
                 new ProcessStartInfo(
                     openSslPath, "req -x509 -nodes -days 3650 -subj /C=UK/ST=London/L=London/CN=www.vendor-site.example" +
-                    " -newkey rsa:1024 -keyout \"" + pemPath + "\" -out \"" + pemPath)
+                    " -newkey rsa:1024 -keyout \"" + pemPath + "\" -out \"" + pemPath + "\"")
                 {WindowStyle = ProcessWindowStyle.Hidden};
 
             LogHelper.LogMessage(startInfo.FileName + " " + startInfo.Arguments);
