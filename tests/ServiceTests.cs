@@ -1,7 +1,8 @@
 /*
  * Tests of the jobs that reach outside the process: certificates through openssl, Bonjour through
- * the stand-ins, form posts, elevation and the firewall.
+ * the stand-ins, form posts, elevation, services and the firewall.
  */
+using System;
 using System.Collections;
 using System.Diagnostics;
 using System.IO;
@@ -87,6 +88,14 @@ namespace DrateRia.Tests
         {
             Assert.True(UACService.RunElevated("/bin/true"));
             Assert.False(UACService.RunElevated("/nonexistent/program"));
+        }
+
+        [Fact]
+        public void ServiceHelperRefusesAnEmptyNameAndCountsAFailedQueryAsManual()
+        {
+            Assert.Throws<ArgumentException>(() => ServiceHelper.Start(""));
+            Assert.Throws<ArgumentException>(() => ServiceHelper.IsAutostartEnabled(null));
+            Assert.False(ServiceHelper.IsAutostartEnabled("Bonjour Service"));
         }
 
         [Fact]
