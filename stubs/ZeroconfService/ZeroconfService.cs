@@ -63,7 +63,8 @@ namespace ZeroconfService
 
         public void Publish()
         {
-            _group = new LoopbackGroup(fields =>
+            _group = new LoopbackGroup();
+            _group.Listen(fields =>
             {
                 if (fields.Length == 2 && fields[0] == "Q" && fields[1] == _type)
                     Announce();
@@ -105,7 +106,8 @@ namespace ZeroconfService
         /// </summary>
         public void SearchForService(string type, string domain)
         {
-            _group = new LoopbackGroup(fields =>
+            _group = new LoopbackGroup();
+            _group.Listen(fields =>
             {
                 var found = DidFindService;
                 if (fields.Length != 5 || fields[0] != "A" || fields[1] != type || found == null)
@@ -125,8 +127,7 @@ namespace ZeroconfService
     }
 
     /// <summary>
-    /// One member of the multicast group on the loopback interface, receiving on its own
-    /// background thread until closed.
+    /// One member of the multicast group on the loopback interface.
     /// </summary>
     internal sealed class LoopbackGroup
     {
@@ -134,13 +135,21 @@ namespace ZeroconfService
         private const int Port = 5354;
         private readonly UdpClient _client = new UdpClient();
 
-        public LoopbackGroup(Action<string[]> received)
+        public LoopbackGroup()
         {
             _client.Client.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
             _client.Client.Bind(new IPEndPoint(IPAddress.Any, Port));
             _client.JoinMulticastGroup(Group, IPAddress.Loopback);
             _client.Client.SetSocketOption(SocketOptionLevel.IP, SocketOptionName.MulticastInterface, IPAddress.Loopback.GetAddressBytes());
-            new Thread(() => Listen(received)) {IsBackground = true}.Start();
+        }
+
+        /// <summary>
+        /// Receives on a background thread until Close. Called once the owner holds the group, so
+        /// a datagram that comes at once can already be answered through it.
+        /// </summary>
+        public void Listen(Action<string[]> received)
+        {
+            new Thread(() => Receive(received)) {IsBackground = true}.Start();
         }
 
         public void Send(params string[] fields)
@@ -149,7 +158,7 @@ namespace ZeroconfService
             _client.Send(data, data.Length, new IPEndPoint(Group, Port));
         }
 
-        private void Listen(Action<string[]> received)
+        private void Receive(Action<string[]> received)
         {
             var from = new IPEndPoint(IPAddress.Any, 0);
             try
