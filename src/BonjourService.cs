@@ -125,6 +125,8 @@ namespace DrateRia
         {
             _mdnsResponderPath = mdnsResponderPath;
             BrowseSuccess = false;
+            if (_browseService != null)
+                StopBrowse();
 
             _browseService = new NetServiceBrowser {AllowMultithreadedCallbacks = true};
             _browseService.DidFindService += BrowserDidFindService;

@@ -23,12 +23,12 @@ namespace DrateRia
         if (String.IsNullOrEmpty(inputEmail))
             return false;
 
-      // The local part allows letters, digits, underscore, hyphen and dot. The domain is either
-      // dotted labels or a bracketed dotted number prefix, and it ends in 2 to 4 letters or 1 to 3
-      // digits.
-      string strRegex = @"^([a-zA-Z0-9_\-\.]+)@((\[[0-9]{1,3}" +
+      // The local part allows letters, digits, underscore, hyphen, plus and dot. The domain is
+      // either dotted labels or a bracketed dotted number prefix, and it ends in 2 or more letters
+      // or 1 to 3 digits.
+      string strRegex = @"^([a-zA-Z0-9_\-\.\+]+)@((\[[0-9]{1,3}" +
                         @"\.[0-9]{1,3}\.[0-9]{1,3}\.)|(([a-zA-Z0-9\-]+\." +
-                        @")+))([a-zA-Z]{2,4}|[0-9]{1,3})(\]?)$";
+                        @")+))([a-zA-Z]{2,}|[0-9]{1,3})(\]?)$";
       Regex re = new Regex(strRegex);
       return (re.IsMatch(inputEmail));
     }

@@ -43,7 +43,7 @@ namespace DrateRia
             {
                 var memoryStream = new MemoryStream();
                 var xs = new XmlSerializer(typeof(T));
-                var xmlTextWriter = new XmlTextWriter(memoryStream, Encoding.UTF8);
+                var xmlTextWriter = new XmlTextWriter(memoryStream, new UTF8Encoding(false));
                 var namespaces = new XmlSerializerNamespaces();
                 // Mapping an empty prefix to an empty namespace stops the serializer from adding
                 // the default xsi and xsd namespace attributes to the root.

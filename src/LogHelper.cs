@@ -135,7 +135,7 @@ namespace DrateRia
                     // number, returns 0.0.
                     double framework = Convert.ToDouble(versionNames[versionNames.Length - 1].Remove(0, 1), System.Globalization.CultureInfo.InvariantCulture);
                     int sp = Convert.ToInt32(installedVersions.OpenSubKey(versionNames[versionNames.Length - 1]).GetValue("SP", 0));
-                    return framework + "_SP" + sp;
+                    return framework.ToString(System.Globalization.CultureInfo.InvariantCulture) + "_SP" + sp;
                 }
                 return "0.0";
             }

@@ -1,8 +1,9 @@
 /*
  * Code behind a modal dialog that shows a read-only message with either an OK button or Yes and No
- * buttons. Yes and No store the choice in MetroMessageBoxDispatcher.Instance.Answer and then close
- * the window, while OK only closes it. The nested MessageBoxDispatcher resets its own Answer to
- * Other, shows the dialog modally and returns that field.
+ * buttons. Yes and No store the choice in the Answer of both MetroMessageBoxDispatcher.Instance and
+ * the nested MessageBoxDispatcher.Instance and then close the window, while OK only closes it. The
+ * nested MessageBoxDispatcher resets its own Answer to Other, shows the dialog modally and returns
+ * that field.
  */
 using System.Windows;
 using System.Windows.Controls;
@@ -54,13 +55,13 @@ namespace DrateRia
         {
             // The answer is written before Close because the dispatcher's ShowDialog returns as
             // soon as the window closes and reads Answer then.
-            MetroMessageBoxDispatcher.Instance.Answer = MessageBoxAnswer.Yes;
+            MetroMessageBoxDispatcher.Instance.Answer = MessageBoxDispatcher.Instance.Answer = MessageBoxAnswer.Yes;
             Close();
         }
 
         private void BtnNoClick(object sender, RoutedEventArgs e)
         {
-            MetroMessageBoxDispatcher.Instance.Answer = MessageBoxAnswer.No;
+            MetroMessageBoxDispatcher.Instance.Answer = MessageBoxDispatcher.Instance.Answer = MessageBoxAnswer.No;
             Close();
         }
 

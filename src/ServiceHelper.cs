@@ -241,10 +241,10 @@ namespace DrateRia
                 // A Disabled service cannot be started, so its mode is switched to Automatic
                 // first. Refused, Error and Unknown skip the switch, and any exception here is
                 // ignored.
-                StartupState state = getState(serviceName);
+                StartupState state = getState(service.ServiceName);
                 if (state == StartupState.Disabled)
                 {
-                    string wmiPath = string.Format("Win32_Service.Name='{0}'", EscapeWql(serviceName));
+                    string wmiPath = string.Format("Win32_Service.Name='{0}'", EscapeWql(service.ServiceName));
                     using (ManagementObject managementObject = new ManagementObject(new ManagementPath(wmiPath)))
                     {
                         var returnVal = (int)managementObject.InvokeMethod("ChangeStartMode", new object[] { "Automatic" });

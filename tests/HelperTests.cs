@@ -45,6 +45,7 @@ namespace DrateRia.Tests
         public void XmlRoundTripHasNoDeclarationOrNamespaces()
         {
             var xml = EncodeHelper.SerializeObject(new Item {Name = "box", Count = 3});
+            Assert.StartsWith("<Item>", xml, StringComparison.Ordinal);
             Assert.DoesNotContain("<?xml", xml);
             Assert.DoesNotContain("xmlns", xml);
             var item = EncodeHelper.DeserializeObject<Item>(xml);
@@ -64,6 +65,7 @@ namespace DrateRia.Tests
         {
             Assert.True(EMailValidator.IsEmail("first.last@mail.example.com"));
             Assert.True(EMailValidator.IsEmail("user@[10.0.0.1]"));
+            Assert.True(EMailValidator.IsEmail("first+tag@example.museum"));
             Assert.False(EMailValidator.IsEmail("user@localhost"));
             Assert.False(EMailValidator.IsEmail("user name@example.com"));
             Assert.False(EMailValidator.IsEmail(null));
