@@ -87,12 +87,9 @@ namespace DrateRia
                                      CreateNoWindow = true
                                  };
 
-            var process = new Process();
             mDNSStartInfo.UseShellExecute = false;
             mDNSStartInfo.Arguments = "-server ";
-            process.StartInfo = mDNSStartInfo;
-            var p = Process.Start(mDNSStartInfo);
-            MDNSProcess = p;
+            MDNSProcess = Process.Start(mDNSStartInfo);
         }
 
         public void Advertise(int port, string mdnsResponderPath, string type, Hashtable dict)

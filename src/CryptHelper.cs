@@ -35,7 +35,7 @@ namespace DrateRia
             // and format each one as a hexadecimal string.
             foreach (var t in data)
             {
-                sBuilder.Append(t.ToString("x2").ToLower());
+                sBuilder.Append(t.ToString("x2"));
             }
 
             // Return the hexadecimal string.
@@ -60,7 +60,7 @@ namespace DrateRia
             // and format each one as a hexadecimal string.
             foreach (var t in bytes)
             {
-                sBuilder.Append(t.ToString("x2").ToLower());
+                sBuilder.Append(t.ToString("x2"));
             }
 
             // Return the hexadecimal string.

@@ -18,15 +18,13 @@ namespace DrateRia
         private static string UTF8ByteArrayToString(byte[] characters)
         {
             var encoding = new UTF8Encoding();
-            var constructedString = encoding.GetString(characters);
-            return (constructedString);
+            return encoding.GetString(characters);
         }
 
         private static byte[] StringToUTF8ByteArray(string pXmlString)
         {
             var encoding = new UTF8Encoding();
-            var byteArray = encoding.GetBytes(pXmlString);
-            return byteArray;
+            return encoding.GetBytes(pXmlString);
         }
         #endregion
 
@@ -50,7 +48,6 @@ namespace DrateRia
                 namespaces.Add("", "");
 
                 xs.Serialize(xmlTextWriter, obj, namespaces);
-                memoryStream = (MemoryStream)xmlTextWriter.BaseStream;
                 var xml = UTF8ByteArrayToString(memoryStream.ToArray());
                 // Removes the declaration the writer emits, matching only this exact text.
                 return xml.Replace("<?xml version=\"1.0\" encoding=\"utf-8\"?>", "");

@@ -118,9 +118,8 @@ namespace DrateRia
                     var applications = mgr.LocalPolicy.CurrentProfile.AuthorizedApplications;
                     if (applications == null) return true;
 
-                    foreach (var application1 in applications)
+                    foreach (INetFwAuthorizedApplication authorisedApplication in applications)
                     {
-                        var authorisedApplication = (INetFwAuthorizedApplication)application1;
                         if (!(authorisedApplication.ProcessImageFileName.ToLower().Equals(application.ToLower())))
                             continue;
                         //if already authorised - no more to do!

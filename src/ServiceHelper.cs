@@ -247,7 +247,7 @@ namespace DrateRia
                     string wmiPath = string.Format("Win32_Service.Name='{0}'", EscapeWql(service.ServiceName));
                     using (ManagementObject managementObject = new ManagementObject(new ManagementPath(wmiPath)))
                     {
-                        var returnVal = (int)managementObject.InvokeMethod("ChangeStartMode", new object[] { "Automatic" });
+                        managementObject.InvokeMethod("ChangeStartMode", new object[] { "Automatic" });
                     }
                 }
             }
