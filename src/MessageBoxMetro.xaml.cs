@@ -84,10 +84,10 @@ namespace DrateRia
                 get { return _instance ?? (_instance = new MessageBoxDispatcher()); }
             }
 
-            public MessageBoxAnswer Show(string title, string message, MessageBoxType type, System.Windows.Window callerWindow)
+            public MessageBoxAnswer Show(string message, string title, MessageBoxType type, System.Windows.Window callerWindow)
             {
                 Answer = MessageBoxAnswer.Other;
-                var window = new MessageBoxMetro(title, message, type)
+                var window = new MessageBoxMetro(message, title, type)
                                  {
                                      Owner = callerWindow
                                  };

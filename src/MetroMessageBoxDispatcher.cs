@@ -23,12 +23,12 @@ namespace DrateRia
             get { return _instance ?? (_instance = new MetroMessageBoxDispatcher()); }
         }
 
-        public MessageBoxMetro.MessageBoxAnswer Show(string title, string message, MessageBoxMetro.MessageBoxType type, Window callerWindow)
+        public MessageBoxMetro.MessageBoxAnswer Show(string message, string title, MessageBoxMetro.MessageBoxType type, Window callerWindow)
         {
             // Reset first so an earlier answer does not carry over; closing by OK or by the
             // window's close button leaves Other.
             Answer = MessageBoxMetro.MessageBoxAnswer.Other;
-            var messageBox = new MessageBoxMetro(title, message, type);
+            var messageBox = new MessageBoxMetro(message, title, type);
             // Without an owner, the dialog has no window to centre on.
             if (callerWindow != null)
                 messageBox.Owner = callerWindow;
